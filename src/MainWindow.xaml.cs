@@ -422,6 +422,7 @@ namespace MesoScopeUI
     private void btnUpdateFirmware_Click(object sender, RoutedEventArgs e)
     {
       _timer1.Enabled = false;
+      _serialPort.DataReceived -= _serialPort_DataReceived;
       byte[] lines = new byte[6];
       byte[] tmp = { 0xA1, 0x00, 0x00, 0x00, 0x11, 0x01 };
 
@@ -443,7 +444,6 @@ namespace MesoScopeUI
       }
 
       byte[] firmware = convert_firmware(data, data.Length);
-      _serialPort.DataReceived -= _serialPort_DataReceived;
       byte[] firmwareData;
 
       tmp[0] = 0xA3;
@@ -476,11 +476,11 @@ namespace MesoScopeUI
 
         usb_write(tmp, 32 + 6);
         _serialPort.Read(lines, 0, 6);
-        // A reply other than 0xA5 stops sending, but the bank-switch command below is still sent.
+        // A reply other than 0xA5 stops the update, and the bank-switch command below is not sent.
         if ((lines[0] | lines[1] << 8) != 0xA5)
         {
           MessageBox.Show("Problem updating firmware. Please reboot and try again ThorLabs device.");
-          break;
+          return;
         }
       }
 

@@ -34,8 +34,9 @@ namespace MesoScopeUI
       private string _firmware_version = "Firmware x.xx";
 
       /// <summary>
-      /// The encoder position starts as a bare number. The mark positions start with a µm suffix,
-      /// so the two kinds of value are formatted differently.
+      /// The encoder position starts as a bare number. The mark positions start with the unit suffix
+      /// of their axis, µm for X, Y and Z and ° for R, so the two kinds of value are formatted
+      /// differently.
       /// </summary>
       private string _x_quad_pos = "0.000";
       private string _x_mark_1_pos = "0.0µm";
@@ -76,8 +77,8 @@ namespace MesoScopeUI
       private string _z_border = "Red";
 
       private string _r_quad_pos = "0.000";
-      private string _r_mark_1_pos = "0.0µm";
-      private string _r_mark_2_pos = "0.0µm";
+      private string _r_mark_1_pos = "0.0°";
+      private string _r_mark_2_pos = "0.0°";
 
       private bool _r_cw_limit = false;
       private bool _r_ccw_limit = false;

@@ -111,6 +111,7 @@ namespace MesoScopeUI
       }
       catch (Exception)
       {
+        _serialPort.Close();
       }
     }
 
@@ -417,10 +418,15 @@ namespace MesoScopeUI
     /// <summary>
     /// This flashes the bank the controller is not using: the bank byte in the first reply selects
     /// the other bank's file. The timer is stopped and the receive handler detached so that replies
-    /// can be read directly here.
+    /// can be read directly here; both are restored when the update ends. While disconnected the
+    /// click does nothing.
     /// </summary>
     private void btnUpdateFirmware_Click(object sender, RoutedEventArgs e)
     {
+      if (!IsConnected)
+      {
+        return;
+      }
       _timer1.Enabled = false;
       _serialPort.DataReceived -= _serialPort_DataReceived;
       byte[] lines = new byte[6];
@@ -480,6 +486,8 @@ namespace MesoScopeUI
         if ((lines[0] | lines[1] << 8) != 0xA5)
         {
           MessageBox.Show("Problem updating firmware. Please reboot and try again ThorLabs device.");
+          _serialPort.DataReceived += _serialPort_DataReceived;
+          _timer1.Enabled = true;
           return;
         }
       }
@@ -491,6 +499,8 @@ namespace MesoScopeUI
       tmp = new byte[] { 0xA0, 0x00, 0x00, bankSwitch, 0x21, 0x01 };
       usb_write(tmp, 6);
       MessageBox.Show("Firmware update complete. Please power cycle MCM6000.");
+      _serialPort.DataReceived += _serialPort_DataReceived;
+      _timer1.Enabled = true;
     }
 
     private void btnExit_Click(object sender, RoutedEventArgs e)

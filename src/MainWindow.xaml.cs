@@ -355,7 +355,7 @@ namespace MesoScopeUI
 
       int[] tmp = new int[numBytes];
       int numData = 0;
-      for (int i = 14; i < (int)numBytes; i++)
+      for (int i = 14; i < numBytes; i++)
       {
         if (mess[i] == 16)
         {
@@ -378,14 +378,11 @@ namespace MesoScopeUI
         }
       }
 
-      int[] tmpB = new int[numData];
-      for (int i = 0; i < numData; i++) tmpB[i] = tmp[i];
-
       num = 0;
       int[] tmp2 = new int[numData / 2];
       for (int i = 0; i < numData; i += 2)
       {
-        tmp2[num] = (tmpB[i] << 4) | tmpB[i + 1];
+        tmp2[num] = (tmp[i] << 4) | tmp[i + 1];
         num++;
       }
 
@@ -393,7 +390,7 @@ namespace MesoScopeUI
       // it is already a multiple. For example, 300 bytes become 512, and 256 bytes also become
       // 512.
       byte[] data2 = new byte[numData / 2 + (256 - numData / 2 % 256)];
-      for (int i = 0; i < numData / 2; i++) data2[i] = (byte)Convert.ToByte(tmp2[i]);
+      for (int i = 0; i < numData / 2; i++) data2[i] = Convert.ToByte(tmp2[i]);
 
       for (int i = numData / 2; i < numData / 2 + (256 - numData / 2 % 256); i++) data2[i] = 0xFF;
 
@@ -496,7 +493,6 @@ namespace MesoScopeUI
       tmp = new byte[] { 0xA0, 0x00, 0x00, bankSwitch, 0x21, 0x01 };
       usb_write(tmp, 6);
       System.Threading.Thread.Sleep(250);
-      tmp = new byte[] { 0xA0, 0x00, 0x00, bankSwitch, 0x21, 0x01 };
       usb_write(tmp, 6);
       MessageBox.Show("Firmware update complete. Please power cycle MCM6000.");
       _serialPort.DataReceived += _serialPort_DataReceived;

@@ -297,7 +297,7 @@ namespace MesoScopeUI
           }
           break;
         case RAXIS:
-          tmp = tmp * R_NM_PER_COUNT / 1000.0 + zero_offset[RAXIS];
+          tmp = tmp * R_MDEG_PER_COUNT / 1000.0 + zero_offset[RAXIS];
           // R shows four decimals and a one-character "°" suffix. The R zero and go-to handlers
           // strip exactly one character because of this. For example, 1000 counts × 0.12 / 1000
           // gives 0.1200°.
@@ -426,14 +426,14 @@ namespace MesoScopeUI
       }
       _timer1.Enabled = false;
       _serialPort.DataReceived -= _serialPort_DataReceived;
-      byte[] lines = new byte[6];
+      byte[] reply = new byte[6];
       byte[] tmp = { 0xA1, 0x00, 0x00, 0x00, 0x11, 0x01 };
 
       usb_write(tmp, 6);
       do { } while (_serialPort.BytesToRead < 6);
-      _serialPort.Read(lines, 0, 6);
+      _serialPort.Read(reply, 0, 6);
 
-      byte bankSwitch = lines[3];
+      byte bankSwitch = reply[3];
       byte[] data;
       if (bankSwitch == 0)
       {
@@ -447,12 +447,12 @@ namespace MesoScopeUI
       }
 
       byte[] firmware = convert_firmware(data, data.Length);
-      byte[] firmwareData;
+      byte[] offsetBytes;
 
       tmp[0] = 0xA3;
       usb_write(tmp, 6);
       do { } while (_serialPort.BytesToRead < 5);
-      _serialPort.Read(lines, 0, 6);
+      _serialPort.Read(reply, 0, 6);
       tmp = new byte[40];
       for (int i = 0; i < firmware.Length; i += 32)
       {
@@ -466,11 +466,11 @@ namespace MesoScopeUI
 
         // The chunk offset goes into header bytes 2 and 3, little-endian, so only the low 16 bits
         // of the offset are sent.
-        firmwareData = System.BitConverter.GetBytes(i);
+        offsetBytes = System.BitConverter.GetBytes(i);
         tmp[0] = 0xA3;
         tmp[1] = 0x00;
-        tmp[2] = firmwareData[0];
-        tmp[3] = firmwareData[1];
+        tmp[2] = offsetBytes[0];
+        tmp[3] = offsetBytes[1];
         tmp[4] = 0x21;
         tmp[5] = 0x01;
 
@@ -478,9 +478,9 @@ namespace MesoScopeUI
         for (int j = 0; j < 32; j++) tmp[j + 6] = firmware[j + i];
 
         usb_write(tmp, 32 + 6);
-        _serialPort.Read(lines, 0, 6);
+        _serialPort.Read(reply, 0, 6);
         // A reply other than 0xA5 stops the update, and the bank-switch command below is not sent.
-        if ((lines[0] | lines[1] << 8) != 0xA5)
+        if ((reply[0] | reply[1] << 8) != 0xA5)
         {
           MessageBox.Show("Problem updating firmware. Please reboot and try again ThorLabs device.");
           _serialPort.DataReceived += _serialPort_DataReceived;
@@ -772,7 +772,7 @@ namespace MesoScopeUI
 
         string tmp = _stage_data.r_mark_1_pos;
         tmp = tmp.Substring(0, tmp.Length - 1);
-        byte[] tmp1 = System.BitConverter.GetBytes(Convert.ToInt32(((Convert.ToDouble(tmp) - zero_offset[RAXIS]) * 1000.0) / R_NM_PER_COUNT));
+        byte[] tmp1 = System.BitConverter.GetBytes(Convert.ToInt32(((Convert.ToDouble(tmp) - zero_offset[RAXIS]) * 1000.0) / R_MDEG_PER_COUNT));
         byte[] tmp2 = { 0x53, 0x04, 0x06, 0x00, 0x91, 0x01, 0x00, RAXIS, tmp1[3], tmp1[2], tmp1[1], tmp1[0] };
         usb_write(tmp2, 12);
       }
@@ -792,7 +792,7 @@ namespace MesoScopeUI
 
         string tmp = _stage_data.r_mark_2_pos;
         tmp = tmp.Substring(0, tmp.Length - 1);
-        byte[] tmp1 = System.BitConverter.GetBytes(Convert.ToInt32(((Convert.ToDouble(tmp) - zero_offset[RAXIS]) * 1000.0) / R_NM_PER_COUNT));
+        byte[] tmp1 = System.BitConverter.GetBytes(Convert.ToInt32(((Convert.ToDouble(tmp) - zero_offset[RAXIS]) * 1000.0) / R_MDEG_PER_COUNT));
         byte[] tmp2 = { 0x53, 0x04, 0x06, 0x00, 0x91, 0x01, 0x00, RAXIS, tmp1[3], tmp1[2], tmp1[1], tmp1[0] };
         usb_write(tmp2, 12);
       }
@@ -819,7 +819,7 @@ namespace MesoScopeUI
     private const double X_NM_PER_COUNT = 500;
     private const double Y_NM_PER_COUNT = 500;
     private const double Z_NM_PER_COUNT = 100;
-    private const double R_NM_PER_COUNT = 0.12;
+    private const double R_MDEG_PER_COUNT = 0.12;
 
     // Limit Switch
     private const byte NO_LIMIT = 0x01;

@@ -38,7 +38,6 @@ namespace MesoScopeUI
 
       // On touch hardware the window fills the screen, has no frame and stays above other windows.
       if (HasTouchInput())
-
       {
         WindowState = WindowState.Maximized;
         WindowStyle = WindowStyle.None;
